@@ -467,10 +467,10 @@ namespace WPFExcelReport
                 // when ROOTDRIVE is not given.
                 destfolder = SetFolder(Root, "取样统计");
 
-                // Month and day are not zero-padded, so month 1 day 15 adds "115" after the year.
+                // Month and day are zero-padded, so month 1 day 15 adds "0115" after the year.
                 // Two exports on the same day get the same name and the later one replaces the
                 // earlier file.
-                string strDateTime = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString() + System.DateTime.Now.Day.ToString();
+                string strDateTime = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00");
                 String ordernumber = "取样统计" + strDateTime;
 
                 exAgent.CheckWorkBook(ordernumber);
@@ -503,9 +503,9 @@ namespace WPFExcelReport
                 // Create Excel Report using Excel COM Interface
                 destfile = CreateFile(ordernumer);
 
-                // File.Move fails if the target exists, so any earlier file with the same name is
-                // removed first.
-                if (File.Exists(filename))
+                // File.Move fails if the target exists, so once the new file is there any earlier
+                // file with the same name is removed first.
+                if (File.Exists(destfile) && File.Exists(filename))
                 {
                     File.Delete(filename);
                 }

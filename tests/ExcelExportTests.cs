@@ -26,9 +26,8 @@ namespace WPFExcelReport.Tests
             Export(new[] { "20260105", "ART100", "RED", "1.5", "A1", "12", "华纺" },
                 new[] { "20260210", "ART200", "BLUE", "-0.25", "B2", "34", "纺织" });
 
-            DateTime now = DateTime.Now;
             string file = Assert.Single(Directory.GetFiles(Path.Combine((string)dicParamater["ROOTDRIVE"], "取样统计")));
-            Assert.Equal("取样统计" + now.Year + now.Month + now.Day + ".xls", Path.GetFileName(file));
+            Assert.Equal("取样统计" + DateTime.Now.ToString("yyyyMMdd") + ".xls", Path.GetFileName(file));
             ISheet sheet;
             using (FileStream stream = File.OpenRead(file))
             {
