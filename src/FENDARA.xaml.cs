@@ -470,7 +470,7 @@ namespace WPFExcelReport
                 // Month and day are zero-padded, so month 1 day 15 adds "0115" after the year.
                 // Two exports on the same day get the same name and the later one replaces the
                 // earlier file.
-                string strDateTime = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00");
+                string strDateTime = System.DateTime.Now.ToString("yyyyMMdd");
                 String ordernumber = "取样统计" + strDateTime;
 
                 exAgent.CheckWorkBook(ordernumber);
