@@ -411,9 +411,6 @@ namespace WPFExcelReport
         {
             try
             {
-                int tempXStart = xStart;
-                int tempYStart = yStart;
-
                 DataTable tableSource = setSoruce.Tables["WBBEW"];
 
                 DataTable tableReset = new DataTable();
@@ -451,7 +448,6 @@ namespace WPFExcelReport
         #region WriteExcelReport
         public override void WriteExcelReport(string fileType)
         {
-            bool test = false;
             try
             {
                 //获取公司代码和保存路径
@@ -492,14 +488,12 @@ namespace WPFExcelReport
         private void ServerShareFile(string KRS, string year, string month, string ordernumer, string fileType)
         {
 
-            String tempfile;
             String destfile = "";
             String prices = ordernumer;
             try
             {
                 // The final path is destfolder\<name>.xls.
                 filename = destfolder + "\\" + prices + ".xls";
-                tempfile = filename;
                 // Create Excel Report using Excel COM Interface
                 destfile = CreateFile(ordernumer);
 
