@@ -489,11 +489,10 @@ namespace WPFExcelReport
         {
 
             String destfile = "";
-            String prices = ordernumer;
             try
             {
                 // The final path is destfolder\<name>.xls.
-                filename = destfolder + "\\" + prices + ".xls";
+                filename = destfolder + "\\" + ordernumer + ".xls";
                 // Create Excel Report using Excel COM Interface
                 destfile = CreateFile(ordernumer);
 
@@ -533,9 +532,6 @@ namespace WPFExcelReport
             String strExcelFile = "";
             try
             {
-                String orderseq = "";
-                String ordernum = orderno;
-
                 //打开模版
                 exAgent.Open(TemplatePath);
                 //设置其它Excel参数
@@ -543,7 +539,7 @@ namespace WPFExcelReport
                 exAgent.strExcelFile = this.strExcelFile;
                 // The new sheet is built from the open template under the WB14KS standard, and its
                 // file name becomes the temporary file that ServerShareFile moves.
-                exAgent.CreateNewSheet(orderno + ".xls", this.Standard, ordernum, orderseq, "");
+                exAgent.CreateNewSheet(orderno + ".xls", this.Standard, orderno, "", "");
                 strExcelFile = exAgent.FileName;
 
 
