@@ -529,7 +529,7 @@ namespace WPFExcelReport
         /// <param name="orderno"></param>
         private String CreateFile(string orderno)
         {
-            String strExcelFile = "";
+            String destfile = "";
             try
             {
                 //打开模版
@@ -540,7 +540,7 @@ namespace WPFExcelReport
                 // The new sheet is built from the open template under the WB14KS standard, and its
                 // file name becomes the temporary file that ServerShareFile moves.
                 exAgent.CreateNewSheet(orderno + ".xls", this.Standard, orderno, "", "");
-                strExcelFile = exAgent.FileName;
+                destfile = exAgent.FileName;
 
 
 
@@ -562,7 +562,7 @@ namespace WPFExcelReport
             }
             // An empty string is returned if anything failed; the caller's File.Move then throws
             // and the error is logged.
-            return strExcelFile;
+            return destfile;
 
         }
 
